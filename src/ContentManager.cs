@@ -76,6 +76,7 @@ public class ContentManager : MonoBehaviour, ITrackableEventHandler
 	private AudioClip mAudioClip;
 
 	public string ChannelID;
+	public string ContentServiceUrl = "https://ar.contentservice.example/svc/content.php";
 
 	// TARGET HTML PROPERTIES
 	private GameObject				htmlObject = null;
@@ -702,7 +703,7 @@ public class ContentManager : MonoBehaviour, ITrackableEventHandler
 						{
 							vpb.VideoPlayer.Stop();
 						}
-						Destroy(GetComponent("VideoPlaybackBehaviour") );
+						Destroy(videoObject.GetComponent("VideoPlaybackBehaviour") );
 					}
 					if(this.audio != null) {
 						this.audio.Pause();
@@ -758,6 +759,7 @@ public class ContentManager : MonoBehaviour, ITrackableEventHandler
 		mIsShowingTarget3D = false;
 		mIsShowingTargetVideo = false;
 		mIsShowingTargetAudio = false;
+		mAttached = false;
 		
 		mTargetData = null;
 		
@@ -808,7 +810,7 @@ public class ContentManager : MonoBehaviour, ITrackableEventHandler
 		} else {
 			if(mIsShowingTarget3D) {
 				HideObject();
-			} else if(mIsShowingTargetImage || mIsShowingTargetHtml) {
+			} else if(mIsShowingTargetImage) {
 				if(AugmentationObject != null) {
 					this.AnimationsManager.PlayAnimationTo2D(AugmentationObject);
 				}
@@ -981,7 +983,7 @@ public class ContentManager : MonoBehaviour, ITrackableEventHandler
 	/// each frame keeps the main thread running while the request is pending.
 	/// </summary>
 	IEnumerator LoadJSONTargetData(string targetId) {
-		string fullTargetURL = "https://ar.contentservice.example/svc/content.php?t="+targetId+"&c="+ChannelID+"&p=android&i="+imei;
+		string fullTargetURL = ContentServiceUrl+"?t="+targetId+"&c="+ChannelID+"&p=android&i="+imei;
 		mIsLoadingTargetData = true;
 		WWW mJsonTargetInfo = new WWW(fullTargetURL);
 		

@@ -11,8 +11,8 @@ host.Recognise(args[1]);
 Console.WriteLine("== target " + args[1] + "\n" + host.Screenshot());
 for (int at = 2; at < args.Length;)
 {
-	string step = string.Join(" ", args[at..]);
+	int from = at;
 	at = host.Step(args, at);
-	Console.WriteLine("== " + step.Substring(0, step.Length - string.Join(" ", args[at..]).Length).Trim() + "\n" + host.Screenshot());
+	Console.WriteLine("== " + string.Join(" ", args[from..at]) + "\n" + host.Screenshot());
 }
 return 0;

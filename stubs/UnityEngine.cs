@@ -47,7 +47,7 @@ namespace UnityEngine
 
 		public static Object[] FindObjectsOfType(Type type)
 		{
-			Component[] found = Engine.objects.SelectMany(o => o.components).Where(type.IsInstanceOfType).ToArray();
+			Component[] found = Engine.Active<Component>().Where(type.IsInstanceOfType).ToArray();
 			Array result = Array.CreateInstance(type, found.Length);
 			Array.Copy(found, result, found.Length);
 			return (Object[])result;
@@ -173,8 +173,7 @@ namespace UnityEngine
 			Vector2 point = new Vector2(ray.origin.x, Screen.height - ray.origin.y);
 			hit = new RaycastHit
 			{
-				collider = Engine.objects.Where(o => o.activeSelf).SelectMany(o => o.components).OfType<Collider>()
-					.FirstOrDefault(c => c.enabled && c.screenArea.Contains(point))
+				collider = Engine.Active<Collider>().FirstOrDefault(c => c.enabled && c.screenArea.Contains(point))
 			};
 			return hit.collider != null;
 		}
@@ -210,6 +209,9 @@ namespace UnityEngine
 		internal static readonly List<Routine> routines = new List<Routine>();
 		internal static readonly List<Object> pending = new List<Object>();
 
+		// The components of type T on the scene's active objects.
+		internal static IEnumerable<T> Active<T>() => objects.Where(o => o.activeSelf).SelectMany(o => o.components).OfType<T>();
+
 		internal class Routine
 		{
 			public MonoBehaviour owner;
@@ -244,7 +246,7 @@ namespace UnityEngine
 		{
 			Time.frameCount++;
 			Time.time += Time.deltaTime;
-			MonoBehaviour[] behaviours = objects.Where(o => o.activeSelf).SelectMany(o => o.components).OfType<MonoBehaviour>().ToArray();
+			MonoBehaviour[] behaviours = Active<MonoBehaviour>().ToArray();
 			foreach (MonoBehaviour b in behaviours.Where(b => !b.started))
 			{
 				b.started = true;

@@ -711,7 +711,11 @@ public class ContentManager : MonoBehaviour, ITrackableEventHandler
 					}
 					
 					if(_webView != null) {
-						Destroy (_webView);
+						if(_webView.gameObject == htmlObject) {
+							Destroy (_webView);
+						} else {
+							Destroy (_webView.gameObject);
+						}
 					}
 				}
 			} else {
@@ -720,7 +724,7 @@ public class ContentManager : MonoBehaviour, ITrackableEventHandler
 				if (GUI.Button(new Rect(Screen.width-65, 5, 60, 60), string.Empty, btnClose)) {
 					if(_webView != null) {
 						showingHtml = false;
-						Destroy (_webView);
+						Destroy (_webView.gameObject);
 					}
 				}
 			}
@@ -1086,6 +1090,7 @@ public class ContentManager : MonoBehaviour, ITrackableEventHandler
 	    yield return www;
 	    
 	    if(www.error != null) {
+	    	this.Error3d();
 	    	throw new UnityException("WWW download had an error: " + www.error);
 	    }
 
@@ -1276,11 +1281,12 @@ public class ContentManager : MonoBehaviour, ITrackableEventHandler
 	}
 	
 	/// <summary>
-	/// Reads the id through Android's TelephonyManager. The value is sent with every content
-	/// request.
+	/// Reads the id through Android's TelephonyManager, the current activity's "phone" system
+	/// service. The value is sent with every content request.
 	/// </summary>
 	private string GetTheDeviceID() {
-		AndroidJavaObject TelephonyManager = new AndroidJavaObject("android.telephony.TelephonyManager");
+		AndroidJavaObject activity = new AndroidJavaClass("com.unity3d.player.UnityPlayer").GetStatic<AndroidJavaObject>("currentActivity");
+		AndroidJavaObject TelephonyManager = activity.Call<AndroidJavaObject>("getSystemService", "phone");
 		string ret = TelephonyManager.Call<string>("getDeviceId");
 		return ret;
 	}

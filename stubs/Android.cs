@@ -1,7 +1,7 @@
 // Stand-in for Unity's bridge to Java (AndroidJavaClass, AndroidJavaObject) and for the Android side it
-// reaches (namespace AndroidSide): the TelephonyManager's device id and the UnityPlayer's current
-// activity, which keeps the contacts it saves and the numbers it calls. Calls dispatch by class and
-// method name to these C# classes.
+// reaches (namespace AndroidSide): the UnityPlayer's current activity, whose "phone" system service is
+// the TelephonyManager with the device id, and which keeps the contacts it saves and the numbers it
+// calls. Calls dispatch by class and method name to these C# classes.
 using System;
 using System.Collections.Generic;
 using AndroidSide;
@@ -31,13 +31,11 @@ namespace UnityEngine
 
 		protected static Type ClassFor(string className) => classes[className];
 
-		public T Call<T>(string methodName, params object[] args) => (T)type.GetMethod(methodName).Invoke(instance, args);
+		public T Call<T>(string methodName, params object[] args) => Wrap<T>(type.GetMethod(methodName).Invoke(instance, args));
 
-		public T GetStatic<T>(string fieldName)
-		{
-			object value = type.GetField(fieldName).GetValue(null);
-			return typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject(value) : (T)value;
-		}
+		public T GetStatic<T>(string fieldName) => Wrap<T>(type.GetField(fieldName).GetValue(null));
+
+		static T Wrap<T>(object value) => typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject(value) : (T)value;
 	}
 
 	public class AndroidJavaClass : AndroidJavaObject
@@ -48,9 +46,11 @@ namespace UnityEngine
 
 namespace AndroidSide
 {
+	// Made by the system only: apps get it from getSystemService("phone").
 	public class TelephonyManager
 	{
 		public static string DeviceId;
+		internal TelephonyManager() { }
 		public string getDeviceId() => DeviceId;
 	}
 
@@ -78,6 +78,8 @@ namespace AndroidSide
 			contacts.Add(new Contact { name = name, phones = phones.Split('#'), emails = emails.Split('#'), addresses = addresses.Split('#'), photo = photo });
 			return true;
 		}
+
+		public object getSystemService(string name) => name == "phone" ? new TelephonyManager() : null;
 
 		public bool call(string number)
 		{

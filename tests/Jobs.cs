@@ -176,10 +176,12 @@ public class Jobs
 		Assert.Equal(before + 1, Requests("/robot.bundle"));
 	}
 
-	[Fact]
-	public void ThreeDAssetTheBundleLacksResetsAndSetsRescan()
+	[Theory]
+	[InlineData("3dmissing")]
+	[InlineData("3dnobundle")]
+	public void ThreeDAssetOrBundleMissingResetsAndSetsRescan(string targetId)
 	{
-		Host host = Open("3dmissing", "found");
+		Host host = Open(targetId, "found");
 		Assert.True(host.Manager.rescan);
 		Assert.Empty(GUI.drawn);
 		Assert.Equal(0, host.Manager.transform.childCount);

@@ -165,8 +165,8 @@ public class ContentManager : MonoBehaviour, ITrackableEventHandler
 			
 			if(mTargetData.TargetType.Equals("image")) {
 				if (Input.GetMouseButtonUp(0)) {
-					Ray raye = Camera.main.ScreenPointToRay(Input.mousePosition);
-					if (Physics.Raycast (raye, out mHit, 1000)) {
+					Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
+					if (Physics.Raycast (ray, out mHit, 1000)) {
 						if(checkHit(mHit,"TargetInformation")) {
 							// Setting showingHtml makes OnGUI draw only the close button until
 							// this web view is dismissed.
@@ -184,8 +184,8 @@ public class ContentManager : MonoBehaviour, ITrackableEventHandler
 				// ignored, so one tap cannot save the contact twice.
 				if(!showingMessage) {
 					if (Input.GetMouseButtonUp(0)) {
-						Ray raye = Camera.main.ScreenPointToRay(Input.mousePosition);
-						if (Physics.Raycast (raye, out mHit, 1000)) {
+						Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
+						if (Physics.Raycast (ray, out mHit, 1000)) {
 							if(checkHit(mHit,"TargetInformation")) {
 								AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
 								AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
@@ -218,10 +218,10 @@ public class ContentManager : MonoBehaviour, ITrackableEventHandler
 								// contact already existing.
 								if(ret) {
 									showingMessage = true;
-									ErrorMsg.New("Save Contact","Contact successfully saved",CLoseMessage);
+									ErrorMsg.New("Save Contact","Contact successfully saved",CloseMessage);
 								} else { 
 									showingMessage = true;
-									ErrorMsg.New("Save Contact","Contact already exist",CLoseMessage);
+									ErrorMsg.New("Save Contact","Contact already exist",CloseMessage);
 								}
 							}
 						}
@@ -1031,8 +1031,8 @@ public class ContentManager : MonoBehaviour, ITrackableEventHandler
 					Texture play= Resources.Load("icon_play", typeof(Texture)) as Texture;
 					Texture busy= Resources.Load("icon_loading", typeof(Texture)) as Texture;
 					Texture error= Resources.Load("icon_error", typeof(Texture)) as Texture;
-					VideoPlaybackBehaviour videoX = (VideoPlaybackBehaviour) videoObject.AddComponent(typeof(VideoPlaybackBehaviour));
-						videoX.init(mTargetData.TargetFile, true, play, busy, error);
+					VideoPlaybackBehaviour videoPlayback = (VideoPlaybackBehaviour) videoObject.AddComponent(typeof(VideoPlaybackBehaviour));
+						videoPlayback.init(mTargetData.TargetFile, true, play, busy, error);
 				}
 				mIsLoadingTargetVideo = true;
 				StartCoroutine(loadVideoCover(mTargetData.TargetThumbUrl));
@@ -1165,8 +1165,8 @@ public class ContentManager : MonoBehaviour, ITrackableEventHandler
 		}
 	}
 	
-	IEnumerator loadAudioFile(string aurl) {
-		mAudio = new WWW(aurl);
+	IEnumerator loadAudioFile(string audioUrl) {
+		mAudio = new WWW(audioUrl);
 		
 		while (!mAudio.isDone) {
 			yield return null;
@@ -1180,24 +1180,24 @@ public class ContentManager : MonoBehaviour, ITrackableEventHandler
 		mIsShowingTargetAudio = true;
 	}
 	
-	IEnumerator loadButtonCover(string curl) {
-		WWW mCoverButton = new WWW (curl);
-		while (!mCoverButton.isDone) {
+	IEnumerator loadButtonCover(string coverUrl) {
+		WWW coverButton = new WWW (coverUrl);
+		while (!coverButton.isDone) {
 			yield return null;
 		}
-		buttonTexture = mCoverButton.texture;
+		buttonTexture = coverButton.texture;
 		mIsLoadingTargetButton = false;
 		mIsShowingTargetButton = true;
 	}
 	
-	IEnumerator loadVideoCover(string curl) {
-		WWW mCoverVideo = new WWW (curl);
-		while (!mCoverVideo.isDone) {
+	IEnumerator loadVideoCover(string coverUrl) {
+		WWW coverVideo = new WWW (coverUrl);
+		while (!coverVideo.isDone) {
 			yield return null;
 		}
 		
 		// The video's cover image shows on its renderer until playback draws frames.
-		videoObject.renderer.material.mainTexture = mCoverVideo.texture;
+		videoObject.renderer.material.mainTexture = coverVideo.texture;
 			
 		mIsLoadingTargetVideo = false;
 		mIsShowingTargetVideo = true;
@@ -1229,7 +1229,7 @@ public class ContentManager : MonoBehaviour, ITrackableEventHandler
 	}
 	
 	/// <summary>
-	/// Re-enables contact saving after the given delay. CLoseMessage uses 3 seconds.
+	/// Re-enables contact saving after the given delay. CloseMessage uses 3 seconds.
 	/// </summary>
 	IEnumerator ResetBoolean(float secs)
     {
@@ -1238,7 +1238,7 @@ public class ContentManager : MonoBehaviour, ITrackableEventHandler
 		showingMessage = false;
     }
 	
-	private void CLoseMessage() {
+	private void CloseMessage() {
 		StartCoroutine(ResetBoolean(3));
 	}
 	
@@ -1286,8 +1286,8 @@ public class ContentManager : MonoBehaviour, ITrackableEventHandler
 	/// </summary>
 	private string GetTheDeviceID() {
 		AndroidJavaObject activity = new AndroidJavaClass("com.unity3d.player.UnityPlayer").GetStatic<AndroidJavaObject>("currentActivity");
-		AndroidJavaObject TelephonyManager = activity.Call<AndroidJavaObject>("getSystemService", "phone");
-		string ret = TelephonyManager.Call<string>("getDeviceId");
+		AndroidJavaObject telephonyManager = activity.Call<AndroidJavaObject>("getSystemService", "phone");
+		string ret = telephonyManager.Call<string>("getDeviceId");
 		return ret;
 	}
 }

@@ -210,7 +210,7 @@ public class ContentManager : MonoBehaviour, ITrackableEventHandler
 								}
 								// Addresses always have three parts, so three empty lines still
 								// send "##".
-								string addresses = string.Empty+mTargetData.Address1+"#"+mTargetData.Address2+"#"+mTargetData.Address3;
+								string addresses = mTargetData.Address1+"#"+mTargetData.Address2+"#"+mTargetData.Address3;
 								// The contact photo comes from loadAddressBookPicture. If that
 								// download has not finished yet, photo is still null here.
 								bool ret = jo.Call<bool>("addContact", mTargetData.TargetTitle, phones, emails, addresses, photo);
@@ -263,7 +263,7 @@ public class ContentManager : MonoBehaviour, ITrackableEventHandler
 			|| mIsLoadingTargetAudio 
 			|| mIsLoadingTargetButton
 		) {	
-			Rect loadingPlace = new Rect((Screen.width / 2f) - (LoadingBackground.width / 2f), (Screen.height / 2f) - (LoadingBackground.height / 2f), (float)LoadingBackground.width, (float)LoadingBackground.height);
+			Rect loadingPlace = new Rect((Screen.width / 2f) - (LoadingBackground.width / 2f), (Screen.height / 2f) - (LoadingBackground.height / 2f), LoadingBackground.width, LoadingBackground.height);
 			GUI.DrawTexture(loadingPlace, LoadingBackground);
 	
 			Matrix4x4 saveMatrix = GUI.matrix;
@@ -271,7 +271,7 @@ public class ContentManager : MonoBehaviour, ITrackableEventHandler
 			// saved GUI matrix is restored afterwards so the rotation does not leak into later GUI
 			// calls.
 			float degree = Time.frameCount * 4;
-			Rect loadingSpinner = new Rect((Screen.width / 2f) - (LoadingSpinner.width / 2f), (Screen.height / 2f) - (LoadingSpinner.height / 2f), (float)LoadingSpinner.width, (float)LoadingSpinner.height);
+			Rect loadingSpinner = new Rect((Screen.width / 2f) - (LoadingSpinner.width / 2f), (Screen.height / 2f) - (LoadingSpinner.height / 2f), LoadingSpinner.width, LoadingSpinner.height);
 			GUIUtility.RotateAroundPivot(degree, loadingSpinner.center);
 			GUI.DrawTexture(loadingSpinner, LoadingSpinner);
 			GUI.matrix = saveMatrix;
@@ -301,8 +301,7 @@ public class ContentManager : MonoBehaviour, ITrackableEventHandler
 								if(url.StartsWith("0") || url.StartsWith("#") || url.StartsWith("*")) {
 									AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
 									AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
-									string number = url;
-									bool ret = jo.Call<bool>("call", number);
+									jo.Call<bool>("call", url);
 								} else {
 									_webView = new GameObject("WebViewObject").AddComponent<UniWebView>();
 									_webView.insets = new UniWebViewEdgeInsets(10, 10, 10, 10);
@@ -318,8 +317,7 @@ public class ContentManager : MonoBehaviour, ITrackableEventHandler
 								if(url.StartsWith("0") || url.StartsWith("#") || url.StartsWith("*")) {
 									AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
 									AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
-									string number = url;
-									bool ret = jo.Call<bool>("call", number);
+									jo.Call<bool>("call", url);
 								} else {
 									_webView = new GameObject("WebViewObject").AddComponent<UniWebView>();
 									_webView.insets = new UniWebViewEdgeInsets(10, 10, 10, 10);
@@ -335,8 +333,7 @@ public class ContentManager : MonoBehaviour, ITrackableEventHandler
 								if(url.StartsWith("0") || url.StartsWith("#") || url.StartsWith("*")) {
 									AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
 									AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
-									string number = url;
-									bool ret = jo.Call<bool>("call", number);
+									jo.Call<bool>("call", url);
 								} else {
 									_webView = new GameObject("WebViewObject").AddComponent<UniWebView>();
 									_webView.insets = new UniWebViewEdgeInsets(10, 10, 10, 10);
@@ -352,8 +349,7 @@ public class ContentManager : MonoBehaviour, ITrackableEventHandler
 								if(url.StartsWith("0") || url.StartsWith("#") || url.StartsWith("*")) {
 									AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
 									AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
-									string number = url;
-									bool ret = jo.Call<bool>("call", number);
+									jo.Call<bool>("call", url);
 								} else {
 									_webView = new GameObject("WebViewObject").AddComponent<UniWebView>();
 									_webView.insets = new UniWebViewEdgeInsets(10, 10, 10, 10);
@@ -415,8 +411,7 @@ public class ContentManager : MonoBehaviour, ITrackableEventHandler
 								if(theUrl.StartsWith("0") || theUrl.StartsWith("#") || theUrl.StartsWith("*")) {
 									AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
 									AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
-									string number = theUrl;
-									bool ret = jo.Call<bool>("call", number);
+									jo.Call<bool>("call", theUrl);
 								} else {
 									_webView = new GameObject("WebViewObject").AddComponent<UniWebView>();
 									_webView.insets = new UniWebViewEdgeInsets(10, 10, 10, 10);
@@ -482,8 +477,7 @@ public class ContentManager : MonoBehaviour, ITrackableEventHandler
 								if(firstUrl.StartsWith("0") || firstUrl.StartsWith("#") || firstUrl.StartsWith("*")) {
 									AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
 									AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
-									string number = firstUrl;
-									bool ret = jo.Call<bool>("call", number);
+									jo.Call<bool>("call", firstUrl);
 								} else {
 									_webView = new GameObject("WebViewObject").AddComponent<UniWebView>();
 									_webView.insets = new UniWebViewEdgeInsets(10, 10, 10, 10);
@@ -498,8 +492,7 @@ public class ContentManager : MonoBehaviour, ITrackableEventHandler
 								if(secondUrl.StartsWith("0") || secondUrl.StartsWith("#") || secondUrl.StartsWith("*")) {
 									AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
 									AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
-									string number = secondUrl;
-									bool ret = jo.Call<bool>("call", number);
+									jo.Call<bool>("call", secondUrl);
 								} else {
 									_webView = new GameObject("WebViewObject").AddComponent<UniWebView>();
 									_webView.insets = new UniWebViewEdgeInsets(10, 10, 10, 10);
@@ -566,8 +559,7 @@ public class ContentManager : MonoBehaviour, ITrackableEventHandler
 								if(firstUrl.StartsWith("0") || firstUrl.StartsWith("#") || firstUrl.StartsWith("*")) {
 									AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
 									AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
-									string number = firstUrl;
-									bool ret = jo.Call<bool>("call", number);
+									jo.Call<bool>("call", firstUrl);
 								} else {
 									_webView = new GameObject("WebViewObject").AddComponent<UniWebView>();
 									_webView.insets = new UniWebViewEdgeInsets(10, 10, 10, 10);
@@ -583,8 +575,7 @@ public class ContentManager : MonoBehaviour, ITrackableEventHandler
 								if(secondUrl.StartsWith("0") || secondUrl.StartsWith("#") || secondUrl.StartsWith("*")) {
 									AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
 									AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
-									string number = secondUrl;
-									bool ret = jo.Call<bool>("call", number);
+									jo.Call<bool>("call", secondUrl);
 								} else {
 									_webView = new GameObject("WebViewObject").AddComponent<UniWebView>();
 									_webView.insets = new UniWebViewEdgeInsets(10, 10, 10, 10);
@@ -600,8 +591,7 @@ public class ContentManager : MonoBehaviour, ITrackableEventHandler
 								if(thirdUrl.StartsWith("0") || thirdUrl.StartsWith("#") || thirdUrl.StartsWith("*")) {
 									AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
 									AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
-									string number = thirdUrl;
-									bool ret = jo.Call<bool>("call", number);
+									jo.Call<bool>("call", thirdUrl);
 								} else {
 									_webView = new GameObject("WebViewObject").AddComponent<UniWebView>();
 									_webView.insets = new UniWebViewEdgeInsets(10, 10, 10, 10);
@@ -623,8 +613,7 @@ public class ContentManager : MonoBehaviour, ITrackableEventHandler
 								if(url.StartsWith("0") || url.StartsWith("#") || url.StartsWith("*")) {
 									AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
 									AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
-									string number = url;
-									bool ret = jo.Call<bool>("call", number);
+									jo.Call<bool>("call", url);
 								} else {
 									_webView = new GameObject("WebViewObject").AddComponent<UniWebView>();
 									_webView.insets = new UniWebViewEdgeInsets(10, 10, 10, 10);
@@ -640,8 +629,7 @@ public class ContentManager : MonoBehaviour, ITrackableEventHandler
 								if(url.StartsWith("0") || url.StartsWith("#") || url.StartsWith("*")) {
 									AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
 									AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
-									string number = url;
-									bool ret = jo.Call<bool>("call", number);
+									jo.Call<bool>("call", url);
 								} else {
 									_webView = new GameObject("WebViewObject").AddComponent<UniWebView>();
 									_webView.insets = new UniWebViewEdgeInsets(10, 10, 10, 10);
@@ -657,8 +645,7 @@ public class ContentManager : MonoBehaviour, ITrackableEventHandler
 								if(url.StartsWith("0") || url.StartsWith("#") || url.StartsWith("*")) {
 									AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
 									AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
-									string number = url;
-									bool ret = jo.Call<bool>("call", number);
+									jo.Call<bool>("call", url);
 								} else {
 									_webView = new GameObject("WebViewObject").AddComponent<UniWebView>();
 									_webView.insets = new UniWebViewEdgeInsets(10, 10, 10, 10);
@@ -674,8 +661,7 @@ public class ContentManager : MonoBehaviour, ITrackableEventHandler
 								if(url.StartsWith("0") || url.StartsWith("#") || url.StartsWith("*")) {
 									AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
 									AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
-									string number = url;
-									bool ret = jo.Call<bool>("call", number);
+									jo.Call<bool>("call", url);
 								} else {
 									_webView = new GameObject("WebViewObject").AddComponent<UniWebView>();
 									_webView.insets = new UniWebViewEdgeInsets(10, 10, 10, 10);
@@ -996,14 +982,12 @@ public class ContentManager : MonoBehaviour, ITrackableEventHandler
 		}
 		
 		JSONParser parser = new JSONParser();	
-		TargetData targetData = parser.ParseString(mJsonTargetInfo.text);
-		
-		mTargetData = targetData;
+		mTargetData = parser.ParseString(mJsonTargetInfo.text);
 		mIsLoadingTargetData = false;
 		
 		// The error code "0" means success. Any other code resets everything and flags a rescan,
 		// as if the user had pressed close.
-		if(targetData.ErrorCode.Equals("0")) {
+		if(mTargetData.ErrorCode.Equals("0")) {
 			if(mTargetData.TargetType.Equals("3d")) {
 				mIsLoadingTarget3D = true;
 				// For 3D targets, TargetDesc carries the bundle version as an integer. A
@@ -1031,7 +1015,7 @@ public class ContentManager : MonoBehaviour, ITrackableEventHandler
 					Texture play= Resources.Load("icon_play", typeof(Texture)) as Texture;
 					Texture busy= Resources.Load("icon_loading", typeof(Texture)) as Texture;
 					Texture error= Resources.Load("icon_error", typeof(Texture)) as Texture;
-					VideoPlaybackBehaviour videoPlayback = (VideoPlaybackBehaviour) videoObject.AddComponent(typeof(VideoPlaybackBehaviour));
+					VideoPlaybackBehaviour videoPlayback = videoObject.AddComponent<VideoPlaybackBehaviour>();
 						videoPlayback.init(mTargetData.TargetFile, true, play, busy, error);
 				}
 				mIsLoadingTargetVideo = true;
@@ -1287,7 +1271,6 @@ public class ContentManager : MonoBehaviour, ITrackableEventHandler
 	private string GetTheDeviceID() {
 		AndroidJavaObject activity = new AndroidJavaClass("com.unity3d.player.UnityPlayer").GetStatic<AndroidJavaObject>("currentActivity");
 		AndroidJavaObject telephonyManager = activity.Call<AndroidJavaObject>("getSystemService", "phone");
-		string ret = telephonyManager.Call<string>("getDeviceId");
-		return ret;
+		return telephonyManager.Call<string>("getDeviceId");
 	}
 }

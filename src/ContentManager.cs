@@ -779,7 +779,7 @@ public class ContentManager : MonoBehaviour, ITrackableEventHandler
 				// found. mAttached keeps later detections from resetting its position.
 				if (!mAttached && mBundleInstance) {
 					mBundleInstance.transform.parent = this.transform;											
-					mBundleInstance.transform.localPosition = new Vector3(0.0f, 0f, 0f);		//position / rotation / scale of 3D model						
+					mBundleInstance.transform.localPosition = Vector3.zero;		//position / rotation / scale of 3D model						
 					mBundleInstance.transform.gameObject.SetActive(true);
 					mAttached = true;
 				}
